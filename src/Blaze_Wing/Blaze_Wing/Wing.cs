@@ -153,8 +153,7 @@ namespace BlazeWing
         {
             double smallestDist = 0;
             double distance = 0;
-            Ped returnPed;
-            returnPed = Player.Character;
+            Ped returnPed = Player.Character;
             foreach (Ped p in World.GetPeds(currPos, radius))
             {
                 if (Game.Exists(p) && !p.isDead && combatStatus(p) && pedThreat(p.RelationshipGroup) && pedModelThreat(p))
