@@ -172,7 +172,7 @@ namespace BlazeWing
         private void flameMovement(int partID, Ped ped, Vector3 currPos)
         {
             //OUTWARD TRAVEL TO PED----------
-            double maxTime = ped.Position.DistanceTo(currPos) / 25;
+            double stepLength = ped.Position.DistanceTo(currPos) / 25;
 
             double cx = currPos.X;
             double cy = currPos.Y;
@@ -183,9 +183,9 @@ namespace BlazeWing
             double distz = ped.Position.Z - cz;
             double dist = Math.Sqrt(distx * distx + disty * disty + distz * distz);
 
-            double incr1 = maxTime * (distx / dist);
-            double incr2 = maxTime * (disty / dist);
-            double incr3 = maxTime * (distz / dist);
+            double incr1 = stepLength * (distx / dist);
+            double incr2 = stepLength * (disty / dist);
+            double incr3 = stepLength * (distz / dist);
 
             double circleAngle = 0;
             double circleCoordX, circleCoordY, circleCoordZ;
